@@ -1,0 +1,337 @@
+using System;
+using System.Collections.Generic;
+using System.Text;
+
+namespace FDD_emu
+{
+    class Fat12DirFactory
+    {
+        private byte[] dataClustery;
+        private byte[] rootDirClustery;
+        private byte[] fatClustery;
+
+        public byte[] DataClustery
+        {
+            get { return dataClustery; }
+            set { dataClustery = value; }
+        }
+        public byte[] RootDirClustery
+        {
+            get { return rootDirClustery; }
+            set { rootDirClustery = value; }
+        }
+        public byte[] FATClustery
+        {
+            get { return fatClustery; }
+            set { fatClustery = value; }
+        }
+        
+        
+        
+        public FATDirEntry DirEntry = new FATDirEntry();
+
+        private HashSet<ushort> navstiveneAdresare = new HashSet<ushort>();
+
+
+
+        public Fat12DirFactory()
+        {
+
+        }
+
+        public void getListFromByteField()
+        {
+            if (RootDirClustery.Length % 32 > 0)
+            {
+                throw new Exception("Vychazi desetinny pocet adresarovych zaznamu v bajtovem poli s root dir zaznamy!");
+            }
+            DirEntry = new FATDirEntry();
+            DirEntry.MaPodadresare = true;
+            navstiveneAdresare = new HashSet<ushort>();
+            makeListFromByteField(DirEntry, true);
+        }
+
+        private void makeListFromByteField(FATDirEntry directories, bool isThisRootDir)
+        {
+            int pocetZaznamu = isThisRootDir ? RootDirClustery.Length / 32 : 512;
+
+            FATDirEntry[] temp = new FATDirEntry[512];
+            FATDirEntry fat = new FATDirEntry();
+
+            int pocetPlatnychZaznamu = 0;
+            /* loop to remove bad pointers to root (subroot) dir. and remove prebytecne zaznamy v DIR */
+
+            byte[] clustery = null;
+
+            if (isThisRootDir)
+            {
+                clustery = RootDirClustery;
+            }
+            else
+            {
+                if (!navstiveneAdresare.Add(directories.PrvniCluster))
+                    throw new Exception("makeListFromByteField(): adresar odkazuje na jiz nacteny adresar");
+
+                clustery = new byte[pocetZaznamu * 32];
+                bool b = false;
+                readFile(directories.PrvniCluster, (uint)(pocetZaznamu * 32), clustery, ref b);
+            }
+
+
+            for (int i = 0; i < pocetZaznamu; i++)
+            {
+                fat = getDirectoryEntry((ushort)(i * 32), clustery);
+                temp[i] = fat;
+                if (temp[i] != null)
+                {
+                    pocetPlatnychZaznamu++;
+                    if (temp[i].IsLongFileName)
+                    {
+                        i += temp[i].NavicZaznamu;
+                    }
+                }
+            }
+
+            directories.Podadresare = new FATDirEntry[pocetPlatnychZaznamu];
+            pocetPlatnychZaznamu = 0;
+
+            /* loop to copy directory entries */
+            for (int i = 0; i < pocetZaznamu; i++)
+            {
+                if (temp[i] != null)
+                {
+                    if (temp[i].MaPodadresare)
+                    {
+                        makeListFromByteField(temp[i], false);
+                    }
+                    directories.Podadresare[pocetPlatnychZaznamu++] = temp[i];
+                }
+            }
+        }
+
+
+
+
+        private FATDirEntry getDirectoryEntry(ushort cisloClusteru, byte[] clustery)
+        {
+            FATDirEntry dirEntry = new FATDirEntry();
+
+            if (clustery[cisloClusteru] == 0)
+            {
+                return null;
+            }
+
+            dirEntry.IsFree = false;
+            dirEntry.IsDeleted = false;
+
+            if (clustery[cisloClusteru] == 0xE5)
+            {
+                return null;
+            }
+            else if (clustery[cisloClusteru] == 0x2E)
+            {
+                return null;
+            }
+            dirEntry.IsFree = false;
+            dirEntry.IsDeleted = false;
+
+            if (clustery[cisloClusteru + 11] == 8)
+            {
+                return null;   //popisek vynechat
+            }
+
+            if (clustery[cisloClusteru + 11] == 15) /* dl jmena je delší */
+            {
+                byte[][] names = new byte[0x45][];
+                ushort i;
+                for (i = 0; i < 0x45; i++)
+                {
+                    int temp = clustery[cisloClusteru + i * 32];
+                    names[temp] = new byte[26];
+                    byte[] nametemp = names[temp];
+                    int j = 0;
+                    nametemp[j++] = clustery[cisloClusteru + i * 32 + 0x01];
+                    nametemp[j++] = clustery[cisloClusteru + i * 32 + 0x02];
+                    nametemp[j++] = clustery[cisloClusteru + i * 32 + 0x03];
+                    nametemp[j++] = clustery[cisloClusteru + i * 32 + 0x04];
+                    nametemp[j++] = clustery[cisloClusteru + i * 32 + 0x05];
+                    nametemp[j++] = clustery[cisloClusteru + i * 32 + 0x06];
+                    nametemp[j++] = clustery[cisloClusteru + i * 32 + 0x07];
+                    nametemp[j++] = clustery[cisloClusteru + i * 32 + 0x08];
+                    nametemp[j++] = clustery[cisloClusteru + i * 32 + 0x09];
+                    nametemp[j++] = clustery[cisloClusteru + i * 32 + 0x0a];
+                    nametemp[j++] = clustery[cisloClusteru + i * 32 + 0x0e];
+                    nametemp[j++] = clustery[cisloClusteru + i * 32 + 0x0f];
+                    nametemp[j++] = clustery[cisloClusteru + i * 32 + 0x10];
+                    nametemp[j++] = clustery[cisloClusteru + i * 32 + 0x11];
+                    nametemp[j++] = clustery[cisloClusteru + i * 32 + 0x12];
+                    nametemp[j++] = clustery[cisloClusteru + i * 32 + 0x13];
+                    nametemp[j++] = clustery[cisloClusteru + i * 32 + 0x14];
+                    nametemp[j++] = clustery[cisloClusteru + i * 32 + 0x15];
+                    nametemp[j++] = clustery[cisloClusteru + i * 32 + 0x16];
+                    nametemp[j++] = clustery[cisloClusteru + i * 32 + 0x17];
+                    nametemp[j++] = clustery[cisloClusteru + i * 32 + 0x18];
+                    nametemp[j++] = clustery[cisloClusteru + i * 32 + 0x19];
+                    nametemp[j++] = clustery[cisloClusteru + i * 32 + 0x1c];
+                    nametemp[j++] = clustery[cisloClusteru + i * 32 + 0x1d];
+                    nametemp[j++] = clustery[cisloClusteru + i * 32 + 0x1e];
+                    nametemp[j++] = clustery[cisloClusteru + i * 32 + 0x1f];
+                    if (clustery[cisloClusteru + i * 32] == 0x01 || clustery[cisloClusteru + (i + 1) * 32 + 11] != 15)
+                        break;
+                }
+                string fullname = "";
+                for (int j = 0; j < 0x45; j++)
+                {
+                    if (names[j] != null)
+                        fullname = fullname + Encoding.Unicode.GetString(names[j], 0, 26);
+                }
+                dirEntry.IsLongFileName = true;
+                dirEntry.LongFileName = fullname;
+                dirEntry.NavicZaznamu = (ushort)(i + 1);
+                cisloClusteru = (ushort)(cisloClusteru + dirEntry.NavicZaznamu * 32);
+            }
+            else
+            {
+                dirEntry.IsLongFileName = false;
+                dirEntry.NavicZaznamu = 0;
+            }
+
+            byte[] b = new byte[8];
+            for (int i = 0; i < 8; i++)
+            {
+                b[i] = clustery[cisloClusteru + i];
+            }
+
+            dirEntry.FileName = Encoding.Default.GetString(b, 0, 8).TrimEnd();
+            for (int i = 0; i < 3; i++)
+            {
+                b[i] = clustery[cisloClusteru + i + 8];
+            }
+
+            dirEntry.Extension = Encoding.Default.GetString(b, 0, 3);
+
+            dirEntry.DatumCasVytvoreni.AddSeconds(clustery[cisloClusteru + 13] * 10);
+            dirEntry.DatumCasVytvoreni.AddHours(clustery[cisloClusteru + 14] >> 4);
+            dirEntry.DatumCasVytvoreni.AddMinutes((clustery[cisloClusteru + 14] & 0x7) << 3 | clustery[cisloClusteru + 15] >> 5);
+            dirEntry.DatumCasVytvoreni.AddYears(clustery[cisloClusteru + 16] >> 29);
+            dirEntry.DatumCasVytvoreni.AddMonths((clustery[cisloClusteru + 16] & 0x10) | clustery[cisloClusteru + 17] >> 5);
+            dirEntry.DatumCasVytvoreni.AddDays(clustery[cisloClusteru + 17] >> 3);
+            dirEntry.DatumCasPosledniZmeny.AddYears(clustery[cisloClusteru + 18] >> 29);
+            dirEntry.DatumCasPosledniZmeny.AddMonths((clustery[cisloClusteru + 18] & 0x10) | clustery[cisloClusteru + 19] >> 5);
+            dirEntry.DatumCasPosledniZmeny.AddDays(clustery[cisloClusteru + 19] >> 3);
+
+            dirEntry.PrvniCluster = (ushort)((clustery[cisloClusteru + 26]) + (clustery[cisloClusteru + 27] << 8));
+
+            dirEntry.DelkaSouboruVBajtech = (clustery[cisloClusteru + 28]);
+            dirEntry.DelkaSouboruVBajtech |= (ushort)(clustery[cisloClusteru + 29] << 8);
+            dirEntry.DelkaSouboruVBajtech |= (uint)(clustery[cisloClusteru + 30] << 16);
+            dirEntry.DelkaSouboruVBajtech |= (uint)(clustery[cisloClusteru + 31] << 24);
+
+            dirEntry.Atributy = clustery[cisloClusteru + 11];
+
+            if ((dirEntry.Atributy & 0x10) != 0)
+            {
+                dirEntry.MaPodadresare = true;
+            }
+            else if ((dirEntry.Atributy & 0x8) != 0)
+            {
+            }
+            else
+            {
+                dirEntry.MaPodadresare = false;
+
+                if (dirEntry.DelkaSouboruVBajtech != 0)
+                {
+                    /* soubory s velikosti vetsi nez 0 znamena, ze na disku obsahuji nejaka data */
+                    if (DataClustery == null || dirEntry.DelkaSouboruVBajtech > (uint)DataClustery.Length)
+                        throw new Exception("getDirectoryEntry(): chybná délka souboru v adresářovém záznamu");
+
+                    dirEntry.ObsahSouboru = new byte[dirEntry.DelkaSouboruVBajtech];
+
+                    bool fragmented = false;
+                    dirEntry.PocetSektoru = readFile(dirEntry.PrvniCluster, dirEntry.DelkaSouboruVBajtech, dirEntry.ObsahSouboru, ref fragmented);
+                    dirEntry.IsFragmented = fragmented;
+                }
+            }
+
+            return dirEntry;
+        }
+
+        /* uvnitr fje nastavi parametr fragmented na true, pokud soubor je zfragmentovany */
+        /* vraci pocet sektoru */
+        private int readFile(ushort cisloFatZaznamu, uint fileSizeBajt, byte[] pole, ref bool fragmented)
+        {
+            uint counter = 0;
+            int pocetsektoru = 0;
+
+            fragmented = false;
+            short prev = (short)cisloFatZaznamu;
+            do
+            {
+                for (int i = 0; i < 512; i++)
+                {
+                    if (counter == fileSizeBajt)
+                        break; /* skoncili jsme coz reprezentuje soubor o velikosti 0 */
+
+                    uint offset = (uint)((cisloFatZaznamu * 512) + i);
+
+                    if (!(offset < DataClustery.Length))
+                        throw new Exception("readFile(): chybná FAT tabulka / odkaz souboru do FAT");
+
+                    pole[counter++] = DataClustery[offset];
+                }
+
+                cisloFatZaznamu = getFat12Entry(cisloFatZaznamu);
+                if (!fragmented && cisloFatZaznamu < 0xff0)
+                {
+                    if (Math.Abs(((short)cisloFatZaznamu) - prev) > 1)
+                    {
+                        fragmented = true;
+                    }
+                }
+                pocetsektoru++;
+            } while ((cisloFatZaznamu < 0xff0) && (counter != fileSizeBajt));
+
+            return pocetsektoru;
+        }
+
+
+        private void writeFile(byte[] obsah, ushort cisloFatZaznamu, uint fileSizeBajt)
+        {
+            uint counter = 0;
+
+            do
+            {
+                for (int i = 0; i < 512; i++)
+                {
+                    DataClustery[cisloFatZaznamu * 512 + i] = obsah[counter++];
+
+                    if (counter == fileSizeBajt)
+                        break;
+                }
+
+                cisloFatZaznamu = getFat12Entry(cisloFatZaznamu);
+            } while ((cisloFatZaznamu < 0xff8) && (counter != fileSizeBajt));
+        }
+
+        private ushort getFat12Entry(ushort n)
+        {
+            byte[] temp = new byte[2];
+            temp[0] = FATClustery[(ushort)(n * 1.5)];
+            temp[1] = FATClustery[(ushort)(n * 1.5) + 1];
+
+            ushort result;
+
+            if ((n & 1) == 1)
+            {
+                result = (ushort)((temp[0] >> 4) | (ushort)(temp[1] << 4));
+            }
+            else
+            {
+                result = (ushort)((temp[0]) | (ushort)((temp[1] & 0x0F) << 8));
+            }
+
+            return result;
+        }
+    }
+}

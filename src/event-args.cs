@@ -1,0 +1,7 @@
+using System;
+
+namespace FDD_emu
+{
+    public delegate void DfEventHandler(object sender, DriveFactoryEventArgs e);
+    public delegate void EventHandler(object sender, EventArgs e);
+}
