@@ -104,18 +104,18 @@ namespace FDD_emu
         {
             this.FsIO.Fat = disketa.Fat;
             // Each image slot is 0xb40 (2880) sectors, the 2.88 MB size, even for 1.44 MB images;
-            // image 3 starts at sector 8640.
-            uint num = (uint) (disketa.CisloDiskety * 0xb40);
+            // slot 0 is the active image, so image 3 lives in slot 4 and starts at sector 11520.
+            uint num = (uint) ((disketa.CisloDiskety + 1) * 0xb40);
             this.FsIO.SectorOffset = num;
             this.FsIO.writeBootSect();
             for (int i = 0; i < disketa.Fat.PocetFatTabulek; i++)
             {
-                // FAT copy i follows the reserved sectors; with 1 reserved sector and 9 per FAT,
-                // copy 1 starts 10 sectors into the slot.
+                // FAT copy i follows the reserved sectors; with 6 reserved sectors and 9 per FAT,
+                // copy 1 starts 15 sectors into the slot.
                 this.FsIO.SectorOffset = num + (uint) (i * (long) disketa.Fat.PocetSektoruProFAT) + disketa.Fat.PocetRezervovanychSektoruPredFat;
                 this.FsIO.writeFatTable();
             }
-            // The root directory follows the last FAT copy: 1 + 2 * 9 = 19 sectors into the slot.
+            // The root directory follows the last FAT copy: 6 + 2 * 9 = 24 sectors into the slot.
             this.FsIO.SectorOffset = num + disketa.Fat.PocetRezervovanychSektoruPredFat + disketa.Fat.PocetFatTabulek * disketa.Fat.PocetSektoruProFAT;
             this.FsIO.writeRootDirectories();
         }
@@ -138,7 +138,7 @@ namespace FDD_emu
         public Floppy readFloppy(uint n)
         {
             Floppy floppy = new Floppy();
-            uint num = 0xb40 * n;
+            uint num = 0xb40 * (n + 1);
             this.FsIO.SectorOffset = num;
             byte[] buf = this.FsIO.readBootSect();
             FAT12 fat = new FAT12();
@@ -147,10 +147,10 @@ namespace FDD_emu
             fat.PocetSektoruCelkem = buf[0x13] | ((uint) buf[20] << 8);
             fat.PocetSektoruProFAT = buf[0x16] | ((uint) buf[0x17] << 8);
             fat.PocetSektoruPredBootSect = buf[0x1c] | ((uint) buf[0x1d] << 8) | ((uint) buf[30] << 0x10) | ((uint) buf[0x1f] << 0x18);
-            // The data area takes the total less the boot sector, hidden sectors, two FATs and a
-            // 0x20-sector root; 2880 - 1 - 0 - 18 - 32 = 2829.
-            fat.PocetSektoruProData = fat.PocetSektoruCelkem - 1 - fat.PocetSektoruPredBootSect - 2 * fat.PocetSektoruProFAT - 0x20;
-            fat.PocetFatTabulek = (uint) buf[0x10];
+            // The data area takes the total less the reserved sectors, hidden sectors, two FATs
+            // and a 0x20-sector root; 2880 - 6 - 0 - 18 - 32 = 2824.
+            fat.PocetSektoruProData = fat.PocetSektoruCelkem - fat.PocetRezervovanychSektoruPredFat - fat.PocetSektoruPredBootSect - 2 * fat.PocetSektoruProFAT - 0x20;
+            fat.PocetFatTabulek = buf[0x10];
             fat.VolumeSerialNum = buf[0x27] | ((uint) buf[40] << 8) | ((uint) buf[0x29] << 0x10) | ((uint) buf[0x2a] << 0x18);
             fat.PocetRootZaznamu = ((uint) buf[0x12] << 8) | buf[0x11];
             fat.TypMedia = buf[0x15];

@@ -18,6 +18,11 @@ namespace FDD_emu
             this.PocetFatTabulek = 0x02;
             this.PocetSektoruCelkem = DriveFactory.FLOPPY_2880_CELKEM_SEKTORU;
             this.PocetHlavicek = 0x02;
+            // 2880 clusteru po 1 sektoru zabere 2880 * 1.5 = 4320 bajtu, tedy 9 sektoru FAT
+            this.PocetSektoruProFAT = 0x09;
+            // 512 zaznamu po 32 bajtech = 32 sektoru root adresare, jak je zapisuje a cte FsIO_RS232
+            this.PocetRootZaznamu = 0x200;
+            this.VolumeLabel = "FDD emulat.";
 
             // The boot code is kept as a raw byte array and is copied into the image unchanged.
             // Its length and the byte offsets inside it must stay as they are.

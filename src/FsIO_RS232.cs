@@ -101,7 +101,7 @@ namespace FDD_emu
 
             for (int i = 0; i < delkaFatTable; i++)
             {
-                lineIo.readSector(buff, (uint)(1 + i) + SectorOffset);
+                lineIo.readSector(buff, ((FAT12)Fat).PocetRezervovanychSektoruPredFat + (uint)i + SectorOffset);
                 for (int j = 0; j < 512; j++)
                     out_buf[(i * 512) + j] = buff[j];
             }
@@ -117,7 +117,7 @@ namespace FDD_emu
 
             for (int i = 0; i < delkaRootPole; i++)
             {
-                lineIo.readSector(buff, (uint)(i + 1) + (2 * ((FAT12)Fat).PocetSektoruProFAT) + SectorOffset);
+                lineIo.readSector(buff, (uint)i + ((FAT12)Fat).PocetRezervovanychSektoruPredFat + (2 * ((FAT12)Fat).PocetSektoruProFAT) + SectorOffset);
                 for (int j = 0; j < 512; j++)
                     out_buf[(i * 512) + j] = buff[j];
             }
@@ -133,7 +133,7 @@ namespace FDD_emu
 
             for (int i = 0; i < delkaData; i++)
             {
-                lineIo.readSector(buff, (uint)(i + 1 + (2 * ((FAT12)Fat).PocetSektoruProFAT) + 32 + SectorOffset - 2));
+                lineIo.readSector(buff, (uint)(i + ((FAT12)Fat).PocetRezervovanychSektoruPredFat + (2 * ((FAT12)Fat).PocetSektoruProFAT) + 32 + SectorOffset - 2));
                 for (int j = 0; j < 512; j++)
                 {
                     out_buf[(i * 512) + j] = buff[j];

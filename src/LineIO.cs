@@ -7,15 +7,16 @@ namespace FDD_emu
 {
     /// <summary>
     /// Host side of the serial link. Every command goes out as a fixed 32-byte frame, and every
-    /// reply is a fixed 32-byte frame. The caller waits on a semaphore until the receive handler
-    /// has collected a full reply.
+    /// reply is a fixed 32-byte frame, except the sector that follows the reply to
+    /// CMD_READ_SECTOR: 512 data bytes and their big-endian CRC16. The caller waits on a semaphore
+    /// until the receive handler has collected a full reply.
     /// </summary>
     class LineIO
     {
         public const int REPLY_TIMEOUT_MS = 1000;
         public const int TX_RETRIES = 6;
         public const int TXBUFFER_SIZE = 32;
-        public const int RXBUFFER_SIZE = 32;
+        public const int RXBUFFER_SIZE = 512 + 2;
 
         public const byte REPLY_OK = 1;
         public const byte REPLY_CRCOK = 4;
@@ -59,6 +60,8 @@ namespace FDD_emu
 
         public byte[] ReceiveBuffer;
         int ReceiveByteIndex = 0;
+        // Delka ocekavane odpovedi: ramec, po potvrzeni CMD_READ_SECTOR sektor s CRC16
+        int delkaOdpovedi = TXBUFFER_SIZE;
         public byte[] TransmitBuffer;
         public int BytesInBuffer = 0;
 
@@ -86,6 +89,22 @@ namespace FDD_emu
 
             //Nastaveni zpracovani prijatych bytu
             sp.DataReceived += new SerialDataReceivedEventHandler(bytesReceived);
+            // Mono DataReceived nevyvolava, prijate byty proto predava vlakno na pozadi
+            if (Type.GetType("Mono.Runtime") != null)
+                new Thread(prijimej) { IsBackground = true }.Start();
+        }
+
+        private void prijimej()
+        {
+            while (true)
+            {
+                try
+                {
+                    if (sp.IsOpen && sp.BytesToRead > 0) bytesReceived(sp, null);
+                }
+                catch (Exception) { }
+                Thread.Sleep(1);
+            }
         }
 
         /// <summary>
@@ -128,6 +147,7 @@ namespace FDD_emu
                 // frame.
                 sp.DiscardInBuffer();
                 sp.DiscardOutBuffer();
+                delkaOdpovedi = TXBUFFER_SIZE;
 
                 sp.Write(TransmitBuffer, 0, TXBUFFER_SIZE);
                 try
@@ -232,8 +252,8 @@ namespace FDD_emu
 
         /// <summary>
         /// Requests a sector and checks the CRC16 carried in bytes 512..513 against one computed
-        /// over the first 512 bytes. Up to 5 attempts are made. The reply comes from getReply,
-        /// which returns the 32-byte ReceiveBuffer.
+        /// over the first 512 bytes. Up to 5 attempts are made. The sector comes from getReply,
+        /// which returns the ReceiveBuffer after the command's reply frame.
         /// </summary>
         public void readSector(byte[] sectory, uint adresa)
         {
@@ -302,41 +322,25 @@ namespace FDD_emu
         }
 
         /// <summary>
-        /// Runs on the serial port's event thread. Bytes past index 31 overwrite the last slot and
-        /// are counted as overrun. A reply counts as complete only when the index reaches 31, which
-        /// means 31 bytes have been stored; the 32nd byte then lands in slot 31 on a later call
-        /// without advancing the index.
+        /// Runs on the serial port's event thread (under Mono on the reader thread). Bytes are
+        /// stored only up to the length of the expected reply; the rest stays in the port for the
+        /// next reply. A reply counts as complete when all its bytes have been stored.
         /// </summary>
         public void bytesReceived(object sender, SerialDataReceivedEventArgs e)
         {
-            int overrun = 0;
-            while (sp.BytesToRead > 0)
+            while (sp.BytesToRead > 0 && ReceiveByteIndex < delkaOdpovedi)
             {
-                byte b = (byte)sp.ReadByte();
-                ReceiveBuffer[ReceiveByteIndex] = b;
-                if (ReceiveByteIndex < (RXBUFFER_SIZE - 1))
-                {
-                    ReceiveByteIndex++;
-                }
-                else
-                {
-                    overrun++;
-                }
-            }
-            // A single extra byte is expected (see above), so only a larger overrun is logged.
-            if (overrun > 1)
-            {
-                Logger.addMessage("Prijato vice dat nez je delka receive bufferu (" + overrun + "; " + ReceiveByteIndex + ")", false);
+                ReceiveBuffer[ReceiveByteIndex++] = (byte)sp.ReadByte();
             }
             //Kdyz se prijal platny konec zpravy, nastavi se vahadlo ven
             bool finished = false;
-            // CMD_COPY_SECTORS is absent, so replies to it never complete and always time out.
             switch (cmd)
             {
                 case CMD_GET_ACTIVE_FLOPPY:
                 case CMD_PING:
                 case CMD_WRITE_SECTOR:
                 case CMD_READ_SECTOR:
+                case CMD_COPY_SECTORS:
                 case CMD_SET_DISP_VAL:
                 case CMD_GET_MMC_CID:
                 case CMD_GET_MMC_CSD:
@@ -344,7 +348,7 @@ namespace FDD_emu
                 case CMD_SET_FLOPPY_NUM:
                 case CMD_SET_PHYDRIVE_PARS:
                 case CMD_SET_BUTTONS_ENABLED:
-                    if (ReceiveByteIndex == RXBUFFER_SIZE - 1)
+                    if (ReceiveByteIndex == delkaOdpovedi)
                     {
                         finished = true;
                     }
@@ -359,7 +363,8 @@ namespace FDD_emu
                 // The index is reset before Release so the waiting thread finds it cleared for the
                 // next reply.
                 ReceiveByteIndex = 0;
-                overrun = 0;
+                // Po ramci potvrzujicim CMD_READ_SECTOR prichazi sektor s CRC16
+                delkaOdpovedi = (cmd == CMD_READ_SECTOR && delkaOdpovedi == TXBUFFER_SIZE) ? RXBUFFER_SIZE : TXBUFFER_SIZE;
                 pokracovat.Release();
             }
         }
