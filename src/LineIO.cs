@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Concurrent;
 using System.IO.Ports;
 using System.Threading;
 using System.Linq;
@@ -60,6 +61,8 @@ namespace FDD_emu
 
         public byte[] ReceiveBuffer;
         int ReceiveByteIndex = 0;
+        // Prijate odpovedi, ktere jeste nevyzvedl getReply
+        private ConcurrentQueue<byte[]> odpovedi = new ConcurrentQueue<byte[]>();
         // Delka ocekavane odpovedi: ramec, po potvrzeni CMD_READ_SECTOR sektor s CRC16
         int delkaOdpovedi = TXBUFFER_SIZE;
         public byte[] TransmitBuffer;
@@ -182,8 +185,8 @@ namespace FDD_emu
         }
 
         /// <summary>
-        /// Blocks for up to REPLY_TIMEOUT_MS. It returns the shared ReceiveBuffer itself, not a
-        /// copy, so the next reply overwrites it.
+        /// Blocks for up to REPLY_TIMEOUT_MS. It returns the oldest complete reply, copied from
+        /// ReceiveBuffer when it completed, so a reply that follows at once does not overwrite it.
         /// </summary>
         public byte[] getReply()
         {
@@ -193,7 +196,9 @@ namespace FDD_emu
                 ReceiveByteIndex = 0;
                 throw new Exception("LineIO.getReply(): vyprsel cas pro prijeti odpovedi");
             }
-            return ReceiveBuffer;
+            byte[] odpoved;
+            odpovedi.TryDequeue(out odpoved);
+            return odpoved;
         }
 
         /// <summary>
@@ -362,6 +367,7 @@ namespace FDD_emu
                 }
                 // The index is reset before Release so the waiting thread finds it cleared for the
                 // next reply.
+                odpovedi.Enqueue(ReceiveBuffer.Take(ReceiveByteIndex).ToArray());
                 ReceiveByteIndex = 0;
                 // Po ramci potvrzujicim CMD_READ_SECTOR prichazi sektor s CRC16
                 delkaOdpovedi = (cmd == CMD_READ_SECTOR && delkaOdpovedi == TXBUFFER_SIZE) ? RXBUFFER_SIZE : TXBUFFER_SIZE;

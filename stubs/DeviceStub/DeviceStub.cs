@@ -1,6 +1,5 @@
 using System;
 using System.IO;
-using System.Threading;
 
 namespace FDD_emu
 {
@@ -37,7 +36,6 @@ namespace FDD_emu
                 {
                     case 2: // CMD_PING
                         odpovez(REPLY_OK | REPLY_CRCOK);
-                        pockej();
                         odpovez(REPLY_OK);
                         break;
                     case 3: // CMD_WRITE_SECTOR
@@ -59,7 +57,6 @@ namespace FDD_emu
                         odpovez(REPLY_OK | REPLY_CRCOK);
                         byte[] sektor = ctiSektory(adresaBE(ramec, 4), 1);
                         ushort crc = crc16.ComputeChecksum(sektor);
-                        pockej();
                         linka.Write(sektor, 0, 512);
                         linka.Write(new byte[] { (byte)(crc >> 8), (byte)crc }, 0, 2);
                         linka.Flush();
@@ -96,12 +93,6 @@ namespace FDD_emu
             ramec[31] = crc7.CRC7_get(ramec, 31);
             linka.Write(ramec, 0, 32);
             linka.Flush();
-        }
-
-        // Dalsi odpoved az po zpracovani predchozi: LineIO ma jediny prijimaci buffer
-        static void pockej()
-        {
-            Thread.Sleep(2);
         }
 
         static uint adresaBE(byte[] ramec, int i)
