@@ -10,4 +10,7 @@ source stubs/link.sh run/test
 # A cable with nothing on its far end, for the timeout test
 pty_pair "$run/dead" "$run/dead-far"
 export FDD_EMU_DEADPORT=$run/dead
+# A cable whose far end the late-reply test answers itself
+pty_pair "$run/late" "$run/late-far"
+export FDD_EMU_LATEPORT=$run/late FDD_EMU_LATEFAR=$run/late-far
 xvfb-run -a dotnet test tests --no-build

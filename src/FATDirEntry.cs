@@ -87,12 +87,12 @@ namespace FDD_emu
             //jmeno souboru - 8 znaku
 		    for(int i = 0; i < 8; i++) 
             {
-                dirEntry[i] = (byte)(this.FileName[i]);
+                dirEntry[i] = (byte)(this.FileName.PadRight(8)[i]);
             }
             //koncovka - 3 znaky
 		    for(int i = 0; i < 3; i++) 
             {
-                dirEntry[i + 8] = (byte)this.Extension[i];
+                dirEntry[i + 8] = (byte)this.Extension.PadRight(3)[i];
             }
 
             //atributy
@@ -100,23 +100,23 @@ namespace FDD_emu
 
             // natavime cas
 
-            // time (13-15) hours, 10-04 minutes, 04-00 seconds/2
-            dirEntry[22] = (byte) (this.DatumCasPosledniZmeny.Hour << 3);
-            // Example: 14:37:52 gives byte 22 = (14 << 3) | (37 >> 3) = 112 | 4 = 0x74. Byte 23 =
+            // time (15-11) hours, 10-05 minutes, 04-00 seconds/2, little-endian: high byte 23
+            dirEntry[23] = (byte) (this.DatumCasPosledniZmeny.Hour << 3);
+            // Example: 14:37:52 gives byte 23 = (14 << 3) | (37 >> 3) = 112 | 4 = 0x74. Byte 22 =
             // (byte)(37 << 5) | (52 / 2) = 0xA0 | 0x1A = 0xBA.
-            dirEntry[22] |= (byte) (this.DatumCasPosledniZmeny.Minute >> 3);
+            dirEntry[23] |= (byte) (this.DatumCasPosledniZmeny.Minute >> 3);
             // The int shift is cut to its low 8 bits by the unchecked byte cast, so only the low 3
             // bits of the minute remain here.
-            dirEntry[23] = (byte) (this.DatumCasPosledniZmeny.Minute << 5);
-			dirEntry[23] |= (byte) ((this.DatumCasPosledniZmeny.Second/2) & 0x3F);
+            dirEntry[22] = (byte) (this.DatumCasPosledniZmeny.Minute << 5);
+			dirEntry[22] |= (byte) ((this.DatumCasPosledniZmeny.Second/2) & 0x3F);
 
-			//  date -> (15-09) year, (08-05) month, (04-00) day
-            dirEntry[24] = (byte) ((this.DatumCasPosledniZmeny.Year-1980) << 1);
+			//  date -> (15-09) year, (08-05) month, (04-00) day, little-endian: high byte 25
+            dirEntry[25] = (byte) ((this.DatumCasPosledniZmeny.Year-1980) << 1);
 			// Month is 1–12, so only its top bit spills into this byte and the low 3 bits go to
-			// byte 25.
-			dirEntry[24] |= (byte)((this.DatumCasPosledniZmeny.Month >> 3));
-			dirEntry[25] = (byte)((this.DatumCasPosledniZmeny.Month << 5));
-			dirEntry[25] |= (byte)(this.DatumCasPosledniZmeny.Day & 0x3F);
+			// byte 24.
+			dirEntry[25] |= (byte)((this.DatumCasPosledniZmeny.Month >> 3));
+			dirEntry[24] = (byte)((this.DatumCasPosledniZmeny.Month << 5));
+			dirEntry[24] |= (byte)(this.DatumCasPosledniZmeny.Day & 0x3F);
 
             // natavime prvni cluster v alokacni tabulce
             dirEntry[0x1A] = (byte)(this.PrvniCluster);
@@ -138,8 +138,8 @@ namespace FDD_emu
             }
             else
             {
-                // Directories are shown without the extension part.
-                return this.MaPodadresare ? "[DIR]" + this.FileName : this.FileName + "." + this.Extension;
+                // Directories are shown without the extension part, files without one without the dot.
+                return this.MaPodadresare ? "[DIR]" + this.FileName : this.FileName + (this.Extension.Length > 0 ? "." + this.Extension : "");
             }
         }
     }

@@ -146,7 +146,8 @@ namespace FDD_emu
                 ushort i;
                 for (i = 0; i < 0x45; i++)
                 {
-                    int temp = clustery[cisloClusteru + i * 32];
+                    // poradove cislo casti jmena; 0x40 oznacuje posledni cast
+                    int temp = clustery[cisloClusteru + i * 32] & 0x3F;
                     names[temp] = new byte[26];
                     byte[] nametemp = names[temp];
                     int j = 0;
@@ -186,7 +187,8 @@ namespace FDD_emu
                         fullname = fullname + Encoding.Unicode.GetString(names[j], 0, 26);
                 }
                 dirEntry.IsLongFileName = true;
-                dirEntry.LongFileName = fullname;
+                // jmeno konci znakem 0, za nim je vypln 0xFFFF
+                dirEntry.LongFileName = fullname.Split('\0')[0];
                 dirEntry.NavicZaznamu = (ushort)(i + 1);
                 cisloClusteru = (ushort)(cisloClusteru + dirEntry.NavicZaznamu * 32);
             }
@@ -208,17 +210,21 @@ namespace FDD_emu
                 b[i] = clustery[cisloClusteru + i + 8];
             }
 
-            dirEntry.Extension = Encoding.Default.GetString(b, 0, 3);
+            dirEntry.Extension = Encoding.Default.GetString(b, 0, 3).TrimEnd();
 
-            dirEntry.DatumCasVytvoreni.AddSeconds(clustery[cisloClusteru + 13] * 10);
-            dirEntry.DatumCasVytvoreni.AddHours(clustery[cisloClusteru + 14] >> 4);
-            dirEntry.DatumCasVytvoreni.AddMinutes((clustery[cisloClusteru + 14] & 0x7) << 3 | clustery[cisloClusteru + 15] >> 5);
-            dirEntry.DatumCasVytvoreni.AddYears(clustery[cisloClusteru + 16] >> 29);
-            dirEntry.DatumCasVytvoreni.AddMonths((clustery[cisloClusteru + 16] & 0x10) | clustery[cisloClusteru + 17] >> 5);
-            dirEntry.DatumCasVytvoreni.AddDays(clustery[cisloClusteru + 17] >> 3);
-            dirEntry.DatumCasPosledniZmeny.AddYears(clustery[cisloClusteru + 18] >> 29);
-            dirEntry.DatumCasPosledniZmeny.AddMonths((clustery[cisloClusteru + 18] & 0x10) | clustery[cisloClusteru + 19] >> 5);
-            dirEntry.DatumCasPosledniZmeny.AddDays(clustery[cisloClusteru + 19] >> 3);
+            // cas a datum jsou little-endian slova: cas (15-11) hodiny, (10-05) minuty, (04-00) sekundy/2,
+            // datum (15-09) rok od 1980, (08-05) mesic, (04-00) den; bajt 13 jsou desitky ms k casu vytvoreni
+            dirEntry.DatumCasVytvoreni = new DateTime(1980, 1, 1).AddMilliseconds(clustery[cisloClusteru + 13] * 10)
+                .AddSeconds((clustery[cisloClusteru + 14] & 0x1F) * 2)
+                .AddHours(clustery[cisloClusteru + 15] >> 3)
+                .AddMinutes((clustery[cisloClusteru + 15] & 0x7) << 3 | clustery[cisloClusteru + 14] >> 5)
+                .AddYears(clustery[cisloClusteru + 17] >> 1)
+                .AddMonths(((clustery[cisloClusteru + 17] & 0x1) << 3 | clustery[cisloClusteru + 16] >> 5) - 1)
+                .AddDays((clustery[cisloClusteru + 16] & 0x1F) - 1);
+            // datum posledni zmeny je v bajtech 24-25, kam ho zapisuje FATDirEntry.makeDirectoryEntry
+            dirEntry.DatumCasPosledniZmeny = new DateTime(1980, 1, 1).AddYears(clustery[cisloClusteru + 25] >> 1)
+                .AddMonths(((clustery[cisloClusteru + 25] & 0x1) << 3 | clustery[cisloClusteru + 24] >> 5) - 1)
+                .AddDays((clustery[cisloClusteru + 24] & 0x1F) - 1);
 
             dirEntry.PrvniCluster = (ushort)((clustery[cisloClusteru + 26]) + (clustery[cisloClusteru + 27] << 8));
 
@@ -288,6 +294,7 @@ namespace FDD_emu
                     {
                         fragmented = true;
                     }
+                    prev = (short)cisloFatZaznamu;
                 }
                 pocetsektoru++;
             } while ((cisloFatZaznamu < 0xff0) && (counter != fileSizeBajt));

@@ -28,8 +28,12 @@ namespace FDD_emu
                         {
                             fdArray[num].caption = obj4["Caption"].ToString();
                             // Only the first logical disk of the first lettered partition is
-                            // taken; the break leaves the inner loop and num moves on once per
-                            // disk.
+                            // taken; the break leaves the inner loop, the first lettered
+                            // partition ends the disk's partitions and num moves on once per disk.
+                            break;
+                        }
+                        if (fdArray[num].caption != null)
+                        {
                             num++;
                             break;
                         }

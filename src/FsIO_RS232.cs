@@ -155,7 +155,7 @@ namespace FDD_emu
                 {
                     buff[j] = buf[(i * 512) + j];
                 }
-                lineIo.writeSector(buff, SectorOffset);
+                lineIo.writeSector(buff, SectorOffset + (uint)i);
             }
 
         }
@@ -168,7 +168,7 @@ namespace FDD_emu
 
             for (int i = 0; i < delka; i++)
             {
-                lineIo.readSector(buff, SectorOffset);
+                lineIo.readSector(buff, SectorOffset + (uint)i);
                 buff.CopyTo(buf, i * 512);
             }
         }

@@ -146,10 +146,11 @@ namespace FDD_emu
             // CRC7 matched the frame. At most TX_RETRIES (6) attempts are made.
             while ((retry-- > 0) && ((replycode & REPLY_CRCOK) == 0))
             {
-                // Discard stale bytes so an old reply can't be mistaken for the answer to this
-                // frame.
+                // Discard stale bytes and replies that came after their wait timed out, so an old
+                // reply can't be mistaken for the answer to this frame.
                 sp.DiscardInBuffer();
                 sp.DiscardOutBuffer();
+                while (pokracovat.WaitOne(0)) odpovedi.TryDequeue(out reply);
                 delkaOdpovedi = TXBUFFER_SIZE;
 
                 sp.Write(TransmitBuffer, 0, TXBUFFER_SIZE);
@@ -288,11 +289,11 @@ namespace FDD_emu
                 {
                     Logger.addMessage("receiveSector(): addr:" + adresa + ": reply timeout", false);
                     // 171 marks a timeout. It has no REPLY_CRCOK bit set, so the check below
-                    // throws first and this value never reaches its own branch.
+                    // leaves it to its own branch.
                     replycode = 171;
                 }
             }
-            if ((replycode & REPLY_CRCOK) == 0)
+            if ((replycode & REPLY_CRCOK) == 0 && replycode != 171)
             {
                 sp.Close();
                 throw new Exception("CRC16 bloku přijatého ze zařízení nesouhlasí s přijatým CRC16");

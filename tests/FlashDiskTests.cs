@@ -20,14 +20,20 @@ namespace FDD_emu
                 "Win32_DiskDrive\tDeviceID=\\\\.\\PHYSICALDRIVE2\tCaption=Flash\tInterfaceType=USB",
                 "Win32_DiskPartition\tDeviceID=Disk #2, Partition #0\tWin32_DiskDrive=\\\\.\\PHYSICALDRIVE2",
                 "Win32_LogicalDisk\tCaption=F:\tWin32_DiskPartition=Disk #2, Partition #0",
+                "Win32_DiskPartition\tDeviceID=Disk #2, Partition #1\tWin32_DiskDrive=\\\\.\\PHYSICALDRIVE2",
+                "Win32_LogicalDisk\tCaption=G:\tWin32_DiskPartition=Disk #2, Partition #1",
+                "Win32_DiskDrive\tDeviceID=\\\\.\\PHYSICALDRIVE3\tCaption=Flash 2\tInterfaceType=USB",
+                "Win32_DiskPartition\tDeviceID=Disk #3, Partition #0\tWin32_DiskDrive=\\\\.\\PHYSICALDRIVE3",
+                "Win32_LogicalDisk\tCaption=H:\tWin32_DiskPartition=Disk #3, Partition #0",
             });
             Environment.SetEnvironmentVariable("FDD_EMU_WMI", popis);
 
             FD[] disky = new FlashDisk().getList();
 
-            FD flash = disky.Single(d => d != null && d.caption != null);
-            Assert.Equal("\\\\.\\PHYSICALDRIVE2", flash.deviceID);
-            Assert.Equal("F:", flash.caption);
+            // Disk se dvema oddily s pismenem je v seznamu jednou, s prvnim pismenem
+            FD[] flash = disky.Where(d => d != null && d.caption != null).ToArray();
+            Assert.Equal(new[] { "\\\\.\\PHYSICALDRIVE2", "\\\\.\\PHYSICALDRIVE3" }, flash.Select(d => d.deviceID));
+            Assert.Equal(new[] { "F:", "H:" }, flash.Select(d => d.caption));
             Assert.DoesNotContain(disky, d => d != null && (d.deviceID.EndsWith("0") || d.caption == "C:"));
         }
     }

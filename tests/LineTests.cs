@@ -1,4 +1,7 @@
 using System;
+using System.IO;
+using System.Linq;
+using System.Threading;
 using Xunit;
 
 namespace FDD_emu
@@ -52,6 +55,56 @@ namespace FDD_emu
             Assert.Equal(vzorek(2), precteno);
             linka.readSector(precteno, 7001);
             Assert.Equal(vzorek(3), precteno);
+        }
+
+        [Fact]
+        public void RawDataSpansConsecutiveSectors()
+        {
+            FsIO_RS232 fsIO = new FsIO_RS232();
+            fsIO.LineIo = linka;
+            fsIO.SectorOffset = 8000;
+            byte[] data = vzorek(5).Concat(vzorek(6)).ToArray();
+            fsIO.writeRawData(data);
+
+            byte[] precteno = new byte[512];
+            linka.readSector(precteno, 8001);
+            Assert.Equal(vzorek(6), precteno);
+            byte[] zpet = new byte[1024];
+            fsIO.readRawData(zpet);
+            Assert.Equal(data, zpet);
+        }
+
+        [Fact]
+        public void LateReplyIsNotTakenForNextAnswer()
+        {
+            // Zarizeni na druhem konci FDD_EMU_LATEPORT hraje test
+            LineIO pozdni = new LineIO(Environment.GetEnvironmentVariable("FDD_EMU_LATEPORT"), 115200);
+            FileStream zarizeni = new FileStream(Environment.GetEnvironmentVariable("FDD_EMU_LATEFAR"), FileMode.Open, FileAccess.ReadWrite, FileShare.ReadWrite, 1);
+            Action prijmi = () => { byte[] r = new byte[32]; for (int n = 0; n < 32; ) n += zarizeni.Read(r, n, 32 - n); };
+            Action<int> odpovez = kod => { byte[] r = new byte[32]; r[2] = (byte)kod; zarizeni.Write(r, 0, 32); zarizeni.Flush(); };
+            Thread vlakno = new Thread(() =>
+            {
+                // Prvni ramec potvrdi az po vyprseni cekani, to potvrzeni vezme opakovany ramec
+                prijmi();
+                Thread.Sleep(1500);
+                odpovez(LineIO.REPLY_OK | LineIO.REPLY_CRCOK);
+                // Potvrzeni opakovaneho ramce uz nikdo neceka
+                prijmi();
+                odpovez(LineIO.REPLY_OK | LineIO.REPLY_CRCOK);
+                prijmi();
+                odpovez(LineIO.REPLY_OK | LineIO.REPLY_CRCOK);
+                odpovez(LineIO.REPLY_OK);
+            }) { IsBackground = true };
+            vlakno.Start();
+
+            pozdni.sendCmd(LineIO.CMD_LED0_TOGGLE, null);
+            Thread.Sleep(300);
+            bool pong = false;
+            pozdni.PongReceived += (s, e) => pong = true;
+            pozdni.sendPing();
+            pozdni.sp.Close();
+            zarizeni.Dispose();
+            Assert.True(pong);
         }
 
         [Fact]

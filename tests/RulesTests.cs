@@ -1,5 +1,7 @@
 using System;
 using System.IO;
+using System.Linq;
+using System.Text;
 using System.Windows.Forms;
 using Xunit;
 
@@ -78,6 +80,51 @@ namespace FDD_emu
 
             Exception delka = Assert.Throws<Exception>(() => adresarSeZaznamem(0x20, 2, 4 * 512 + 1, data).getListFromByteField());
             Assert.Contains("chybná délka souboru", delka.Message);
+        }
+
+        [Fact]
+        public void DirectoryEntryKeepsShortNameDatesAndLongName()
+        {
+            // Jmeno kratsi nez 8 znaku bez pripony, zmena 17.5.2024 14:37:52
+            FATDirEntry f = new FATDirEntry();
+            f.FileName = "ZAZNAM";
+            f.Extension = "";
+            f.Atributy = 0x20;
+            f.DatumCasPosledniZmeny = new DateTime(2024, 5, 17, 14, 37, 52);
+            byte[] zaznam = new byte[32];
+            f.makeDirectoryEntry(zaznam);
+            Assert.Equal(14 << 11 | 37 << 5 | 26, BitConverter.ToUInt16(zaznam, 22));
+            Assert.Equal(44 << 9 | 5 << 5 | 17, BitConverter.ToUInt16(zaznam, 24));
+            // Vytvoreni 1.2.2023 10:20:30,5
+            zaznam[13] = 50;
+            BitConverter.GetBytes((ushort)(10 << 11 | 20 << 5 | 15)).CopyTo(zaznam, 14);
+            BitConverter.GetBytes((ushort)(43 << 9 | 2 << 5 | 1)).CopyTo(zaznam, 16);
+
+            // 59 znaku dlouheho jmena zabere 5 zaznamu, za znakem 0 je vypln 0xFFFF
+            string dlouhe = "Velmi dlouhe jmeno souboru, ktery potrebuje pet zaznamu.txt";
+            byte[] jmeno = Enumerable.Repeat((byte)0xFF, 5 * 26).ToArray();
+            Encoding.Unicode.GetBytes(dlouhe + "\0").CopyTo(jmeno, 0);
+            int[] pozice = { 1, 3, 5, 7, 9, 14, 16, 18, 20, 22, 24, 28, 30 };
+            byte[] root = new byte[512];
+            for (int k = 0; k < 5; k++)
+            {
+                root[k * 32] = (byte)((5 - k) | (k == 0 ? 0x40 : 0));
+                root[k * 32 + 11] = 0x0F;
+                for (int c = 0; c < 13; c++)
+                {
+                    root[k * 32 + pozice[c]] = jmeno[(4 - k) * 26 + 2 * c];
+                    root[k * 32 + pozice[c] + 1] = jmeno[(4 - k) * 26 + 2 * c + 1];
+                }
+            }
+            zaznam.CopyTo(root, 5 * 32);
+
+            Fat12DirFactory dirFactory = new Fat12DirFactory();
+            dirFactory.RootDirClustery = root;
+            dirFactory.getListFromByteField();
+            FATDirEntry precteny = dirFactory.DirEntry.Podadresare.Single();
+            Assert.Equal(dlouhe, precteny.LongFileName);
+            Assert.Equal(new DateTime(2024, 5, 17), precteny.DatumCasPosledniZmeny);
+            Assert.Equal(new DateTime(2023, 2, 1, 10, 20, 30, 500), precteny.DatumCasVytvoreni);
         }
 
         [Fact]
