@@ -266,8 +266,8 @@ namespace FDD_emu
             if (!sp.IsOpen) sp.Open();
 
             byte[] txAddr = BitConverter.GetBytes(adresa).Reverse().ToArray();
-            ushort recCRC = 0;
-            ushort calcCRC = 1;
+            ushort calcCRC = 0;
+            ushort recCRC = 1;
 
             int retry = 5;
             byte[] reply = null;
@@ -280,8 +280,8 @@ namespace FDD_emu
                 try
                 {
                     reply = getReply();
-                    calcCRC = (ushort)(reply[513] | reply[512] << 8);
-                    recCRC = crc.CRC16_getCcittCrc(reply.Take(512).ToArray());
+                    recCRC = (ushort)(reply[513] | reply[512] << 8);
+                    calcCRC = crc.CRC16_getCcittCrc(reply.Take(512).ToArray());
 
                     if (recCRC == calcCRC) replycode = REPLY_CRCOK;
                 }
