@@ -105,7 +105,7 @@ namespace FDD_emu
             this.FsIO.Fat = disketa.Fat;
             // Each image slot is 0xb40 (2880) sectors, the 2.88 MB size, even for 1.44 MB images;
             // slot 0 is the active image, so image 3 lives in slot 4 and starts at sector 11520.
-            uint num = (uint) ((disketa.CisloDiskety + 1) * 0xb40);
+            uint num = (uint) ((disketa.CisloDiskety + 1) * FLOPPY_2880_CELKEM_SEKTORU);
             this.FsIO.SectorOffset = num;
             this.FsIO.writeBootSect();
             for (int i = 0; i < disketa.Fat.PocetFatTabulek; i++)
@@ -138,7 +138,7 @@ namespace FDD_emu
         public Floppy readFloppy(uint n)
         {
             Floppy floppy = new Floppy();
-            uint num = 0xb40 * (n + 1);
+            uint num = FLOPPY_2880_CELKEM_SEKTORU * (n + 1);
             this.FsIO.SectorOffset = num;
             byte[] buf = this.FsIO.readBootSect();
             FAT12 fat = new FAT12();
@@ -171,7 +171,7 @@ namespace FDD_emu
             floppy.CisloDiskety = (int) n;
             // Only a total of 2880 sectors counts as a 2.88 MB image; any other total is treated
             // as 1.44 MB.
-            floppy.TypDiskety = fat.PocetSektoruCelkem == 0xb40 ? ((int) FLOPPY_2880) : ((int) FLOPPY_1440);
+            floppy.TypDiskety = fat.PocetSektoruCelkem == FLOPPY_2880_CELKEM_SEKTORU ? ((int) FLOPPY_2880) : ((int) FLOPPY_1440);
             return floppy;
         }
 
@@ -179,14 +179,14 @@ namespace FDD_emu
         {
             this.FsIO.SectorOffset = 0;
             // Slot 0 holds the active image, so image n is copied from slot n + 1 into it.
-            this.FsIO.copySectors((disketa.CisloDiskety + 1) * 0xb40, 0xb40);
+            this.FsIO.copySectors((int) ((disketa.CisloDiskety + 1) * FLOPPY_2880_CELKEM_SEKTORU), (int) FLOPPY_2880_CELKEM_SEKTORU);
         }
 
         public void saveDrive(Floppy disketa)
         {
-            this.FsIO.SectorOffset = (uint) ((disketa.CisloDiskety + 1) * 0xb40);
+            this.FsIO.SectorOffset = (uint) ((disketa.CisloDiskety + 1) * FLOPPY_2880_CELKEM_SEKTORU);
             // The reverse of makeDriveActive: the active slot 0 is copied back into slot n + 1.
-            this.FsIO.copySectors(0, 0xb40);
+            this.FsIO.copySectors(0, (int) FLOPPY_2880_CELKEM_SEKTORU);
         }
 
         private void markDriveAsFormatted()

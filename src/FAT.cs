@@ -196,7 +196,7 @@ namespace FDD_emu
             FATDirEntry f = new FATDirEntry();
             f.FileName = VolumeLabel.Substring(0, 8);
             f.Extension = VolumeLabel.Substring(8, 3);
-            f.Atributy = 0x08;
+            f.Atributy = (byte)FATDirEntry.A_VOL_NAME;
             f.PrvniCluster = 0;
             byte[] volEnt = new byte[32];
             f.makeDirectoryEntry(volEnt);
@@ -237,7 +237,7 @@ namespace FDD_emu
             PocetSektoruProData = 288000;
             PocetSektoruPredBootSect = 18033;
             PocetSektoruCelkem = 306033;
-            TypMedia = 0xf0; //Medium 1.44 MB
+            TypMedia = MEDIUM_1M44;
             // This is exactly 11 characters, as makeHlavniBootSector requires.
             VolumeLabel = "FDD emulat.";
         }

@@ -12,7 +12,7 @@ namespace FDD_emu
             this.SektoruNaTrack = DriveFactory.FLOPPY_2880_SEKTORU_TRACK;
             this.PocetRezervovanychSektoruPredFat = 0x06;
             this.PocetSektoruPredBootSect = 0x00;
-            this.TypMedia = 0xF0;
+            this.TypMedia = FAT1x.MEDIUM_1M44;
             // Two FAT copies are declared, so any sizes computed from this count double the space
             // taken by the table.
             this.PocetFatTabulek = 0x02;

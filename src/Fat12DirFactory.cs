@@ -135,7 +135,7 @@ namespace FDD_emu
             dirEntry.IsFree = false;
             dirEntry.IsDeleted = false;
 
-            if (clustery[cisloClusteru + 11] == 8)
+            if (clustery[cisloClusteru + 11] == FATDirEntry.A_VOL_NAME)
             {
                 return null;   //popisek vynechat
             }
@@ -235,11 +235,11 @@ namespace FDD_emu
 
             dirEntry.Atributy = clustery[cisloClusteru + 11];
 
-            if ((dirEntry.Atributy & 0x10) != 0)
+            if ((dirEntry.Atributy & FATDirEntry.A_SUBDIR) != 0)
             {
                 dirEntry.MaPodadresare = true;
             }
-            else if ((dirEntry.Atributy & 0x8) != 0)
+            else if ((dirEntry.Atributy & FATDirEntry.A_VOL_NAME) != 0)
             {
             }
             else

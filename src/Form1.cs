@@ -146,7 +146,7 @@ namespace FDD_emu
             {
                 Floppy disketa = vybranaDisketa();
                 fsIO.Fat = disketa.Fat;
-                fsIO.SectorOffset = (uint)((disketa.CisloDiskety + 1) * 0xb40);
+                fsIO.SectorOffset = (uint)((disketa.CisloDiskety + 1) * DriveFactory.FLOPPY_2880_CELKEM_SEKTORU);
                 disketa.FATClustery = fsIO.readFatSectors();
                 disketa.RootDirClustery = fsIO.readRootDirSectors();
                 disketa.DataClustery = fsIO.readDataSectors();

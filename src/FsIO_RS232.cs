@@ -89,7 +89,7 @@ namespace FDD_emu
             buff[4] = (byte)32; /* hodnota velikosti cisla */
             buff[9] = (byte)32;
 
-            lineIo.sendCmd(5, buff);
+            lineIo.sendCmd(LineIO.CMD_COPY_SECTORS, buff);
         }
 
         public override byte[] readFatSectors()
