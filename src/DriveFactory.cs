@@ -112,7 +112,7 @@ namespace FDD_emu
             {
                 // FAT copy i follows the reserved sectors; with 6 reserved sectors and 9 per FAT,
                 // copy 1 starts 15 sectors into the slot.
-                this.FsIO.SectorOffset = num + (uint) (i * (long) disketa.Fat.PocetSektoruProFAT) + disketa.Fat.PocetRezervovanychSektoruPredFat;
+                this.FsIO.SectorOffset = num + (uint) i * disketa.Fat.PocetSektoruProFAT + disketa.Fat.PocetRezervovanychSektoruPredFat;
                 this.FsIO.writeFatTable();
             }
             // The root directory follows the last FAT copy: 6 + 2 * 9 = 24 sectors into the slot.
@@ -138,8 +138,7 @@ namespace FDD_emu
         public Floppy readFloppy(uint n)
         {
             Floppy floppy = new Floppy();
-            uint num = FLOPPY_2880_CELKEM_SEKTORU * (n + 1);
-            this.FsIO.SectorOffset = num;
+            this.FsIO.SectorOffset = FLOPPY_2880_CELKEM_SEKTORU * (n + 1);
             byte[] buf = this.FsIO.readBootSect();
             FAT12 fat = new FAT12();
             // BPB fields are little-endian; bytes 14 and 15 hold the reserved sector count.
@@ -158,13 +157,13 @@ namespace FDD_emu
             char[] chArray = new char[11];
             for (uint i = 0; i < 11; i++)
             {
-                chArray[(int) i] = (char) buf[0x2b + i];
+                chArray[i] = (char) buf[0x2b + i];
             }
             fat.VolumeLabel = new string(chArray);
             chArray = new char[8];
             for (uint j = 0; j < 8; j++)
             {
-                chArray[(int) j] = (char) buf[0x36 + j];
+                chArray[j] = (char) buf[0x36 + j];
             }
             fat.TypFS = new string(chArray);
             floppy.Fat = fat;

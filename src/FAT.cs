@@ -25,9 +25,9 @@ namespace FDD_emu
 
         public static String FS_FAT16 = "FAT16   ";
         public static String FS_FAT12 = "FAT12   ";
-        public const byte MEDIUM_1M44 = (byte)0xF0;
-        public const byte MEDIUM_ANYFIXED = (byte)0xF8;
-        public const byte MEDIUM_720k = (byte)0xF9;
+        public const byte MEDIUM_1M44 = 0xF0;
+        public const byte MEDIUM_ANYFIXED = 0xF8;
+        public const byte MEDIUM_720k = 0xF9;
         public byte[] BootStrapCode { get => bootStrapCode; set => bootStrapCode = value; }
         public byte PocetFatTabulek { get => pocetFatTabulek; set => pocetFatTabulek = value; }
         public byte TypMedia { get => typMedia; set => typMedia = value; }
@@ -224,7 +224,7 @@ namespace FDD_emu
             BootStrapCode = (byte[])ft.BootStrapCode.Clone();
             SektoruNaTrack = ft.SektoruNaTrack;
             TypMedia = ft.TypMedia;
-            VolumeLabel = (String) ft.VolumeLabel.Clone();
+            VolumeLabel = ft.VolumeLabel;
             VolumeSerialNum = ft.VolumeSerialNum;
         }
         void setParams()

@@ -56,7 +56,6 @@ namespace FDD_emu
             int pocetZaznamu = isThisRootDir ? RootDirClustery.Length / 32 : 512;
 
             FATDirEntry[] temp = new FATDirEntry[512];
-            FATDirEntry fat = new FATDirEntry();
 
             int pocetPlatnychZaznamu = 0;
             /* loop to remove bad pointers to root (subroot) dir. and remove prebytecne zaznamy v DIR */
@@ -80,8 +79,7 @@ namespace FDD_emu
 
             for (int i = 0; i < pocetZaznamu; i++)
             {
-                fat = getDirectoryEntry((ushort)(i * 32), clustery);
-                temp[i] = fat;
+                temp[i] = getDirectoryEntry((ushort)(i * 32), clustery);
                 if (temp[i] != null)
                 {
                     pocetPlatnychZaznamu++;
@@ -290,7 +288,7 @@ namespace FDD_emu
                 cisloFatZaznamu = getFat12Entry(cisloFatZaznamu);
                 if (!fragmented && cisloFatZaznamu < 0xff0)
                 {
-                    if (Math.Abs(((short)cisloFatZaznamu) - prev) > 1)
+                    if (Math.Abs(cisloFatZaznamu - prev) > 1)
                     {
                         fragmented = true;
                     }
@@ -331,11 +329,11 @@ namespace FDD_emu
 
             if ((n & 1) == 1)
             {
-                result = (ushort)((temp[0] >> 4) | (ushort)(temp[1] << 4));
+                result = (ushort)((temp[0] >> 4) | (temp[1] << 4));
             }
             else
             {
-                result = (ushort)((temp[0]) | (ushort)((temp[1] & 0x0F) << 8));
+                result = (ushort)(temp[0] | ((temp[1] & 0x0F) << 8));
             }
 
             return result;

@@ -86,8 +86,8 @@ namespace FDD_emu
                 buff[i + 10] = blen[i];
             }
 
-            buff[4] = (byte)32; /* hodnota velikosti cisla */
-            buff[9] = (byte)32;
+            buff[4] = 32; /* hodnota velikosti cisla */
+            buff[9] = 32;
 
             lineIo.sendCmd(LineIO.CMD_COPY_SECTORS, buff);
         }

@@ -79,7 +79,6 @@ namespace FDD_emu
             this.baudRate = baudRate;
             sp.PortName = this.portName;
             sp.BaudRate = this.baudRate;
-            sp.BaudRate = this.baudRate;
             sp.DataBits = 8;
             sp.Handshake = Handshake.None;
             sp.NewLine = '\n'.ToString();
