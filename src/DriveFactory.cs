@@ -6,9 +6,9 @@ namespace FDD_emu
     {
         private uint cisloDiskety;
 
-        public DriveFactoryEventArgs(uint i)
+        public DriveFactoryEventArgs(uint cisloDiskety)
         {
-            this.CisloDiskety = i;
+            this.CisloDiskety = cisloDiskety;
         }
 
         public uint CisloDiskety
@@ -81,14 +81,14 @@ namespace FDD_emu
 
         public void makeDrive(int nFloppies)
         {
-            for (uint num = 0; num < nFloppies; num++)
+            for (uint i = 0; i < nFloppies; i++)
             {
                 // Serial numbers start at 1000, so image 5 gets 1005.
-                this.SeznamDisket[num].Fat.VolumeSerialNum = num + 0x3e8;
-                this.writeFloppy(this.SeznamDisket[num]);
+                this.SeznamDisket[i].Fat.VolumeSerialNum = i + 0x3e8;
+                this.writeFloppy(this.SeznamDisket[i]);
                 if (this.FloppyFormatted != null)
                 {
-                    this.FloppyFormatted(this, new DriveFactoryEventArgs(num));
+                    this.FloppyFormatted(this, new DriveFactoryEventArgs(i));
                 }
             }
             // The card is marked only after every image is written, so a format that stops part
@@ -105,18 +105,18 @@ namespace FDD_emu
             this.FsIO.Fat = disketa.Fat;
             // Each image slot is 0xb40 (2880) sectors, the 2.88 MB size, even for 1.44 MB images;
             // slot 0 is the active image, so image 3 lives in slot 4 and starts at sector 11520.
-            uint num = (uint) ((disketa.CisloDiskety + 1) * FLOPPY_2880_CELKEM_SEKTORU);
-            this.FsIO.SectorOffset = num;
+            uint zacatekSlotu = (uint) ((disketa.CisloDiskety + 1) * FLOPPY_2880_CELKEM_SEKTORU);
+            this.FsIO.SectorOffset = zacatekSlotu;
             this.FsIO.writeBootSect();
             for (int i = 0; i < disketa.Fat.PocetFatTabulek; i++)
             {
                 // FAT copy i follows the reserved sectors; with 6 reserved sectors and 9 per FAT,
                 // copy 1 starts 15 sectors into the slot.
-                this.FsIO.SectorOffset = num + (uint) i * disketa.Fat.PocetSektoruProFAT + disketa.Fat.PocetRezervovanychSektoruPredFat;
+                this.FsIO.SectorOffset = zacatekSlotu + (uint) i * disketa.Fat.PocetSektoruProFAT + disketa.Fat.PocetRezervovanychSektoruPredFat;
                 this.FsIO.writeFatTable();
             }
             // The root directory follows the last FAT copy: 6 + 2 * 9 = 24 sectors into the slot.
-            this.FsIO.SectorOffset = num + disketa.Fat.PocetRezervovanychSektoruPredFat + disketa.Fat.PocetFatTabulek * disketa.Fat.PocetSektoruProFAT;
+            this.FsIO.SectorOffset = zacatekSlotu + disketa.Fat.PocetRezervovanychSektoruPredFat + disketa.Fat.PocetFatTabulek * disketa.Fat.PocetSektoruProFAT;
             this.FsIO.writeRootDirectories();
         }
 
