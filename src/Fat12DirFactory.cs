@@ -51,11 +51,11 @@ namespace FDD_emu
             makeListFromByteField(DirEntry, true);
         }
 
-        private void makeListFromByteField(FATDirEntry directories, bool isThisRootDir)
+        private void makeListFromByteField(FATDirEntry adresar, bool isThisRootDir)
         {
             int pocetZaznamu = isThisRootDir ? RootDirClustery.Length / 32 : 512;
 
-            FATDirEntry[] temp = new FATDirEntry[512];
+            FATDirEntry[] zaznamy = new FATDirEntry[512];
 
             int pocetPlatnychZaznamu = 0;
             /* loop to remove bad pointers to root (subroot) dir. and remove prebytecne zaznamy v DIR */
@@ -68,41 +68,41 @@ namespace FDD_emu
             }
             else
             {
-                if (!navstiveneAdresare.Add(directories.PrvniCluster))
+                if (!navstiveneAdresare.Add(adresar.PrvniCluster))
                     throw new Exception("makeListFromByteField(): adresar odkazuje na jiz nacteny adresar");
 
                 clustery = new byte[pocetZaznamu * 32];
-                bool b = false;
-                readFile(directories.PrvniCluster, (uint)(pocetZaznamu * 32), clustery, ref b);
+                bool fragmented = false;
+                readFile(adresar.PrvniCluster, (uint)(pocetZaznamu * 32), clustery, ref fragmented);
             }
 
 
             for (int i = 0; i < pocetZaznamu; i++)
             {
-                temp[i] = getDirectoryEntry((ushort)(i * 32), clustery);
-                if (temp[i] != null)
+                zaznamy[i] = getDirectoryEntry((ushort)(i * 32), clustery);
+                if (zaznamy[i] != null)
                 {
                     pocetPlatnychZaznamu++;
-                    if (temp[i].IsLongFileName)
+                    if (zaznamy[i].IsLongFileName)
                     {
-                        i += temp[i].NavicZaznamu;
+                        i += zaznamy[i].NavicZaznamu;
                     }
                 }
             }
 
-            directories.Podadresare = new FATDirEntry[pocetPlatnychZaznamu];
+            adresar.Podadresare = new FATDirEntry[pocetPlatnychZaznamu];
             pocetPlatnychZaznamu = 0;
 
             /* loop to copy directory entries */
             for (int i = 0; i < pocetZaznamu; i++)
             {
-                if (temp[i] != null)
+                if (zaznamy[i] != null)
                 {
-                    if (temp[i].MaPodadresare)
+                    if (zaznamy[i].MaPodadresare)
                     {
-                        makeListFromByteField(temp[i], false);
+                        makeListFromByteField(zaznamy[i], false);
                     }
-                    directories.Podadresare[pocetPlatnychZaznamu++] = temp[i];
+                    adresar.Podadresare[pocetPlatnychZaznamu++] = zaznamy[i];
                 }
             }
         }
@@ -145,9 +145,9 @@ namespace FDD_emu
                 for (i = 0; i < 0x45; i++)
                 {
                     // poradove cislo casti jmena; 0x40 oznacuje posledni cast
-                    int temp = clustery[cisloClusteru + i * 32] & 0x3F;
-                    names[temp] = new byte[26];
-                    byte[] nametemp = names[temp];
+                    int poradi = clustery[cisloClusteru + i * 32] & 0x3F;
+                    names[poradi] = new byte[26];
+                    byte[] nametemp = names[poradi];
                     int j = 0;
                     nametemp[j++] = clustery[cisloClusteru + i * 32 + 0x01];
                     nametemp[j++] = clustery[cisloClusteru + i * 32 + 0x02];
@@ -321,19 +321,19 @@ namespace FDD_emu
 
         private ushort getFat12Entry(ushort n)
         {
-            byte[] temp = new byte[2];
-            temp[0] = FATClustery[(ushort)(n * 1.5)];
-            temp[1] = FATClustery[(ushort)(n * 1.5) + 1];
+            byte[] bajty = new byte[2];
+            bajty[0] = FATClustery[(ushort)(n * 1.5)];
+            bajty[1] = FATClustery[(ushort)(n * 1.5) + 1];
 
             ushort result;
 
             if ((n & 1) == 1)
             {
-                result = (ushort)((temp[0] >> 4) | (temp[1] << 4));
+                result = (ushort)((bajty[0] >> 4) | (bajty[1] << 4));
             }
             else
             {
-                result = (ushort)(temp[0] | ((temp[1] & 0x0F) << 8));
+                result = (ushort)(bajty[0] | ((bajty[1] & 0x0F) << 8));
             }
 
             return result;
