@@ -287,20 +287,20 @@ namespace FDD_emu
                 catch (Exception)
                 {
                     Logger.addMessage("receiveSector(): addr:" + adresa + ": reply timeout", false);
-                    // 171 marks a timeout. It has no REPLY_CRCOK bit set, so the check below
-                    // leaves it to its own branch.
+                    // 171 marks a timeout. It has no REPLY_CRCOK bit set, so its own branch
+                    // comes before the CRC check.
                     replycode = 171;
                 }
-            }
-            if ((replycode & REPLY_CRCOK) == 0 && replycode != 171)
-            {
-                sp.Close();
-                throw new Exception("CRC16 bloku přijatého ze zařízení nesouhlasí s přijatým CRC16");
             }
             if (replycode == 171)
             {
                 sp.Close();
                 throw new Exception("Čtení vytimeoutovalo");
+            }
+            if ((replycode & REPLY_CRCOK) == 0)
+            {
+                sp.Close();
+                throw new Exception("CRC16 bloku přijatého ze zařízení nesouhlasí s přijatým CRC16");
             }
             reply.Take(512).ToArray().CopyTo(sectory, 0);
             if (SectorRead != null) SectorRead(this, EventArgs.Empty);
